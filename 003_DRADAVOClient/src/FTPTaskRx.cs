@@ -82,8 +82,8 @@ namespace DRADAVO.Client {
 					_ftpClient.CmdDelete(remotesource);
 
 					// Move a copy to the backup
-					FileUtil.Copy(localsource_tmp, localbackup, ExDestFileOption.Overwrite);
-					FileUtil.Move(localsource_tmp, ref localsource, ExDestFileOption.Overwrite);
+					FileUtil.Copy(localsource_tmp, localbackup, ExDestFileOption.overwrite);
+					FileUtil.Move(localsource_tmp, ref localsource, ExDestFileOption.overwrite);
 
 					long bKB = ByteCalculator.KB(TaskProgress.CurrentProgress.BytesTransfered);
 					long bps = ByteCalculator.KB(TaskProgress.CurrentProgress.BytesPerSecond);

@@ -2,7 +2,7 @@ using System.IO;
 
 namespace DRADAVO.ExFile
 {
-    public enum ExDestFileOption { none, overwrite, renameSource, renameDestination };
+    public enum ExDestFileOption { none, overwrite, renameSource, renameDestination, OverwriteNewerOrChangeAttributes };
 
 
     public static class FileUtil
@@ -39,6 +39,10 @@ namespace DRADAVO.ExFile
                     // clash.
                     case ExDestFileOption.none:
                         return filename;
+                    // The moved file is the newer one: a read-only destination is cleared and replaced.
+                    case ExDestFileOption.OverwriteNewerOrChangeAttributes:
+                        ExcludeAttributes(filename, FileAttributes.ReadOnly);
+                        goto case ExDestFileOption.overwrite;
                     case ExDestFileOption.overwrite:
                         Delete(filename);
                         return filename;
