@@ -118,6 +118,8 @@ namespace DRADAVO.FTP.Client
 				// round-trip byte for byte.
 				_commandReader = new StreamReader(_command.GetStream(), Encoding.GetEncoding(1252));
 				_commandWriter = new StreamWriter(_command.GetStream(), Encoding.GetEncoding(1252));
+				// FTP ends each command with CR LF, whatever the platform's own line end is.
+				_commandWriter.NewLine = "\r\n";
 			}
 			catch (Exception ex)
 			{
