@@ -2,6 +2,9 @@
 # Starts (start) or stops (stop) the servers the client and the tests talk to:
 # - proftpd, the real FTP server (Debian's proftpd-core, not a stand-in), on 127.0.0.1:21,
 #   serving the FTP root $RUN/ftproot to the accounts of stubs/accounts ("login password" a line).
+# - the web service stand-in (stubs/TORTEBEXServices) on http://localhost:8088/, for the same
+#   accounts, with each login's configuration in $RUN/data/<login>.xml, copied from the seed
+#   stubs/TORTEBEXServices/<login>.xml when missing (its local folders under $RUN/client).
 # Each is started only when it is not running yet.
 set -euo pipefail
 STUBS=$(cd "$(dirname "$0")" && pwd)
@@ -26,6 +29,25 @@ start_ftp() {
 	echo "proftpd did not start, see $RUN/proftpd.log" >&2; exit 1
 }
 
+start_service() {
+	running "$RUN/service.pid" && return
+	mkdir -p "$RUN/data" "$RUN/client/root"
+	for seed in "$STUBS"/TORTEBEXServices/*.xml; do
+		data="$RUN/data/$(basename "$seed")"
+		[ -f "$data" ] || sed "s#@RUN@#$RUN#g" "$seed" > "$data"
+		login=$(basename "$seed" .xml)
+		for alias in $(grep -o '<Alias>[^<]*' "$data" | cut -d'>' -f2); do
+			mkdir -p "$RUN/ftproot/$login/$alias/tx" "$RUN/ftproot/$login/$alias/rx"
+		done
+	done
+	chown -R nobody:nogroup "$RUN/ftproot"
+	dotnet build -v q -nologo "$STUBS/TORTEBEXServices" -o "$RUN/service" >/dev/null
+	nohup mono "$RUN/service/TORTEBEXServices.exe" "$STUBS/accounts" "$RUN/data" "$RUN/ftproot" > "$RUN/service.log" 2>&1 &
+	echo $! > "$RUN/service.pid"
+	for _ in $(seq 100); do grep -q Listening "$RUN/service.log" && return; sleep 0.1; done
+	echo "the web service stand-in did not start, see $RUN/service.log" >&2; exit 1
+}
+
 stop() {
 	for pid in "$RUN"/*.pid; do
 		[ -f "$pid" ] && kill "$(cat "$pid")" 2>/dev/null || true
@@ -34,7 +56,7 @@ stop() {
 }
 
 case "${1:-start}" in
-	start) mkdir -p "$RUN"; start_ftp ;;
+	start) mkdir -p "$RUN"; start_ftp; start_service ;;
 	stop) stop ;;
 	*) echo "usage: $0 start|stop" >&2; exit 2 ;;
 esac
