@@ -21,8 +21,8 @@ namespace DRADAVO.Client {
 		#endregion
 
 		#region Public Members
-		public ClientConfig ClientConfig;
-		public ChannelConfig ChannelConfig;
+		public DRADAVO_SOAP.ClientConfig ClientConfig;
+		public DRADAVO_SOAP.ChannelConfig ChannelConfig;
 		#endregion
 
 		#region Constructors
@@ -31,7 +31,7 @@ namespace DRADAVO.Client {
 		/// tasks can assume they exist. Only a failure on the root is rethrown with a setup
 		/// message.
 		/// </summary>
-		public FTPChannel(ClientConfig clientConfig, ChannelConfig channelConfig) {
+		public FTPChannel(DRADAVO_SOAP.ClientConfig clientConfig, DRADAVO_SOAP.ChannelConfig channelConfig) {
 			// Reference the channel object, just incase anything changes
 			ClientConfig = clientConfig;
 			ChannelConfig = channelConfig;

@@ -41,7 +41,7 @@ namespace DRADAVO.Client {
 			// Download until no files remain
 			do {
 				// Recieve a list of all the files
-				files = _ftpClient.CmdDir("", FTPClient.DirMode.DirOfFiles);
+				files = _ftpClient.CmdDir("", FTPClient.DirMode.enhanced);
 
 				// Calculate the total bytes
 				foreach (FTPFile file in files) {

@@ -70,9 +70,13 @@ namespace DevExpress.XtraEditors
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			bool left = CaptionLocation == DevExpress.Utils.Locations.Left;
-			using (StringFormat format = new StringFormat(left ? StringFormatFlags.DirectionVertical : 0))
-				e.Graphics.DrawString(Text, Font, SystemBrushes.ControlText, 2, 2, format);
+			if (CaptionLocation == DevExpress.Utils.Locations.Left)
+			{
+				// read from bottom to top
+				e.Graphics.TranslateTransform(2, ClientSize.Height - 2);
+				e.Graphics.RotateTransform(-90);
+			}
+			e.Graphics.DrawString(Text, Font, SystemBrushes.ControlText, 2, 2);
 		}
 
 		void ISupportInitialize.BeginInit() { }

@@ -68,9 +68,9 @@ namespace DRADAVO.Client.Application.TraceListeners {
 		}
 
 		private string CreateFilename(DateTime date) {
-			// Inserts the date before every dot. Example: log.txt with date 01/02/2024 becomes
-			// "log 01/02/2024.txt" under the current culture.
-			return _filenameTemplate.Replace(".", " " + date.ToShortDateString() + ".");
+			// Inserts the date before the file name's extension. Example: log.txt with date
+			// 01/02/2024 becomes "log 2024-02-01.txt".
+			return Path.Combine(Path.GetDirectoryName(_filenameTemplate), Path.GetFileNameWithoutExtension(_filenameTemplate) + " " + date.ToString("yyyy-MM-dd") + Path.GetExtension(_filenameTemplate));
 		}
 
 		private void CreateNewStream() {

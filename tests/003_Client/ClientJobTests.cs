@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DRADAVO.Client;
+using DRADAVO.Client.Application;
+using DRADAVO.Client.Application.Forms;
+using DRADAVO.Client.Properties;
+using DRADAVO.Client.UserControls;
+using Xunit;
+
+namespace DRADAVO.Tests.Client
+{
+	/// <summary>
+	/// The program's jobs through TORTEBEXClient, against proftpd and the web service stand-in
+	/// with the demo account; one collection, since the client is one per process.
+	/// </summary>
+	[Collection("Client")]
+	public class ClientJobTests : IDisposable
+	{
+		static readonly string Run = Path.GetDirectoryName(FtpServer.Root);
+		static readonly string LocalRoot = Path.Combine(Run, "client", "root");
+		static readonly string Channel = Path.Combine(LocalRoot, "demo1");
+		static readonly string Remote = Path.Combine(FtpServer.Root, "demo", "demo1");
+
+		TORTEBEXClient Client { get { return TORTEBEXClient.Current; } }
+
+		public ClientJobTests()
+		{
+			using (var setup = new SetupForm())
+				Assert.Null(setup.Apply(FtpServer.Login, FtpServer.Password, LocalRoot));
+		}
+
+		public void Dispose()
+		{
+			Client.Stop();
+			Settings.Default["DRADAVO_FTP_Compression"] = false;
+		}
+
+		static void WaitFor(Func<bool> condition)
+		{
+			for (int i = 0; i < 200 && !condition(); i++)
+				Thread.Sleep(100);
+			Assert.True(condition());
+		}
+
+		[Fact]
+		public void SetupRefusesAWrongOrEmptyLoginAndStoresNothing()
+		{
+			using (var setup = new SetupForm())
+			{
+				Assert.NotNull(setup.Apply(FtpServer.Login, "wrong", "/nowhere"));
+				Assert.NotNull(setup.Apply("", "", "/nowhere"));
+			}
+			Assert.Equal(FtpServer.Login, Config.Current.DRADAVO_Login);
+			Assert.Equal(LocalRoot, Config.Current.LoadRemoteConfig().LocalRoot);
+		}
+
+		[Fact]
+		public void LoadedConfigurationBuildsTheChannelAndItsFolders()
+		{
+			FTPChannel channel = Assert.Single(Client.FTPScheduler.Channels);
+			Assert.Equal("demo1", channel.ChannelConfig.Alias);
+			foreach (string folder in new[] { "Send", "Recieve", "Backup" })
+				Assert.True(Directory.Exists(Path.Combine(Channel, folder)));
+			Assert.Equal(60000, Client.FTPScheduler.TransferIntervalMilliseconds);
+			Assert.Equal("demo@localhost", Client.ClientName);
+		}
+
+		[Fact]
+		public void StartToggles()
+		{
+			Client.Start();
+			Assert.True(Client.FTPScheduler.IsStarted);
+			Client.Start();
+			Assert.False(Client.FTPScheduler.IsStarted);
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void SendUploadsMatchingFilesAndDeletesThem(bool compression)
+		{
+			Settings.Default["DRADAVO_FTP_Compression"] = compression;
+			string name = "photo" + compression + ".jpg";
+			File.WriteAllBytes(Path.Combine(Channel, "Send", name), new byte[70000]);
+			File.WriteAllText(Path.Combine(Channel, "Send", "letter.doc"), "stays");
+			Client.Start();
+			Client.Transfer();
+			WaitFor(() => File.Exists(Path.Combine(Remote, "tx", name)) && !Client.FTPScheduler.IsTransfering);
+			Assert.Equal(70000, new FileInfo(Path.Combine(Remote, "tx", name)).Length);
+			Assert.False(File.Exists(Path.Combine(Channel, "Send", name)));
+			Assert.True(File.Exists(Path.Combine(Channel, "Send", "letter.doc")));
+			Assert.Equal(compression, Logger.Trailing.GetText().Contains("ModeZ Compression Enabled"));
+			File.Delete(Path.Combine(Remote, "tx", name));
+		}
+
+		[Fact]
+		public void ReceiveDownloadsToRecieveAndBackupAndDeletesRemotely()
+		{
+			FtpServer.Put("/demo/demo1/rx/orders.txt", new byte[5000]);
+			Client.Start();
+			Client.Transfer();
+			WaitFor(() => File.Exists(Path.Combine(Channel, "Backup", "orders.txt")) && !Client.FTPScheduler.IsTransfering);
+			Assert.False(File.Exists(Path.Combine(Remote, "rx", "orders.txt")));
+			// the file mover may already have taken it on from Recieve to LocalReceive
+			Assert.True(File.Exists(Path.Combine(Channel, "Recieve", "orders.txt")) || File.Exists(Path.Combine(Run, "client", "inbox", "orders.txt")));
+		}
+
+		[Fact]
+		public void TransferDoesNothingWhileStopped()
+		{
+			File.WriteAllText(Path.Combine(Channel, "Send", "waiting.txt"), "x");
+			Client.Transfer();
+			Thread.Sleep(500);
+			Assert.True(File.Exists(Path.Combine(Channel, "Send", "waiting.txt")));
+			File.Delete(Path.Combine(Channel, "Send", "waiting.txt"));
+		}
+
+		[Fact]
+		public void MainWindowShowsAPanelPerChannelAndStopsOnClose()
+		{
+			using (var form = new XtraMainForm())
+			{
+				form.Show();
+				Assert.Equal("demo@localhost", form.Text);
+				Assert.True(Client.FTPScheduler.IsStarted);
+				Assert.Single(Descendants(form).OfType<UCChannelProgress>());
+				form.Close();
+			}
+			Assert.False(Client.FTPScheduler.IsStarted);
+		}
+
+		static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+		{
+			foreach (Control child in control.Controls)
+			{
+				yield return child;
+				foreach (Control grandchild in Descendants(child))
+					yield return grandchild;
+			}
+		}
+	}
+}
