@@ -5,6 +5,8 @@
 # - the web service stand-in (stubs/TORTEBEXServices) on http://localhost:8088/, for the same
 #   accounts, with each login's configuration in $RUN/data/<login>.xml, copied from the seed
 #   stubs/TORTEBEXServices/<login>.xml when missing (its local folders under $RUN/client).
+# - Debian's aiosmtpd, a real SMTP server, on 127.0.0.1:25, printing each mail it gets to
+#   $RUN/mail.log.
 # Each is started only when it is not running yet.
 set -euo pipefail
 STUBS=$(cd "$(dirname "$0")" && pwd)
@@ -48,6 +50,14 @@ start_service() {
 	echo "the web service stand-in did not start, see $RUN/service.log" >&2; exit 1
 }
 
+start_smtp() {
+	running "$RUN/smtp.pid" && return
+	nohup /usr/bin/python3 -u -m aiosmtpd -n -l 127.0.0.1:25 >> "$RUN/mail.log" 2>&1 &
+	echo $! > "$RUN/smtp.pid"
+	for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null && return; sleep 0.1; done
+	echo "the SMTP server did not start, see $RUN/mail.log" >&2; exit 1
+}
+
 stop() {
 	for pid in "$RUN"/*.pid; do
 		[ -f "$pid" ] && kill "$(cat "$pid")" 2>/dev/null || true
@@ -56,7 +66,7 @@ stop() {
 }
 
 case "${1:-start}" in
-	start) mkdir -p "$RUN"; start_ftp; start_service ;;
+	start) mkdir -p "$RUN"; start_ftp; start_service; start_smtp ;;
 	stop) stop ;;
 	*) echo "usage: $0 start|stop" >&2; exit 2 ;;
 esac

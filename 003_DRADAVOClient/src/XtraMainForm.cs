@@ -34,6 +34,7 @@ namespace DRADAVO.Client
 		private RotatingIcon _rotatingIcon = new RotatingIcon();
 		private Icon _icon;
 		private TimerTask _transferTask;
+		private TimerTask _selfCheckTask = new TimerTask(true) { Enabled = true };
 
 		public XtraMainForm()
 		{
@@ -173,6 +174,31 @@ namespace DRADAVO.Client
 
 			if (_transferTask != null && _transferTask.Execute())
 				TORTEBEXClient.Current.Transfer();
+
+			if (scheduler.IsConfigLoaded && _selfCheckTask.Execute())
+				RunSelfCheck();
+		}
+
+		/// <summary>
+		/// When the self check fails and mail reporting is on, mails the recent log lines to the
+		/// configuration's recipients; a mail that cannot be sent is logged.
+		/// </summary>
+		public void RunSelfCheck()
+		{
+			DRADAVO_SOAP.ClientConfig config = TORTEBEXClient.Current.FTPScheduler.Config;
+			if (TORTEBEXClient.Current.SelfCheck() || !config.EnableMailReporting)
+				return;
+
+			string client = TORTEBEXClient.Current.ClientName;
+			try
+			{
+				SmtpMail.SendMail(config.SMTPServer, client, config.MailRecipients, "DRADAVO Client " + client + " failed its self check", Logger.Trailing.GetText());
+				Logger.LogInformation("Self check report sent to {0}", config.MailRecipients);
+			}
+			catch (Exception ex)
+			{
+				Logger.LogError("Unable to send the self check report: {0}", ex.Message);
+			}
 		}
 
 		private void btnStart_Click(object sender, EventArgs e)

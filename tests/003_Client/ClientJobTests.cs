@@ -36,6 +36,8 @@ namespace DRADAVO.Tests.Client
 		{
 			Client.Stop();
 			Settings.Default["DRADAVO_FTP_Compression"] = false;
+			Settings.Default["DEBUG_Memory_HighMarkMB"] = 500;
+			Settings.Default["DEBUG_Disk_LowMarkMB"] = 100;
 		}
 
 		static void WaitFor(Func<bool> condition)
@@ -130,6 +132,65 @@ namespace DRADAVO.Tests.Client
 				form.Close();
 			}
 			Assert.False(Client.FTPScheduler.IsStarted);
+		}
+
+		[Fact]
+		public void SelfCheckFailsOnEachFailingCheck()
+		{
+			Assert.True(Client.SelfCheck());
+			Settings.Default["DEBUG_Memory_HighMarkMB"] = -1;
+			Assert.False(Client.SelfCheck());
+			Settings.Default["DEBUG_Memory_HighMarkMB"] = 500;
+			Settings.Default["DEBUG_Disk_LowMarkMB"] = int.MaxValue;
+			Assert.False(Client.SelfCheck());
+			Settings.Default["DEBUG_Disk_LowMarkMB"] = 100;
+			Client.FTPScheduler.Channels[0].TaskProgressTx.LastActive = DateTime.Now.AddHours(-2);
+			Assert.False(Client.SelfCheck());
+			string log = Logger.Trailing.GetText();
+			foreach (string warning in new[] { "Possibly high memory usage", "Low disk space", "has not been updated for an hour: Demo channel" })
+				Assert.Contains(warning, log);
+		}
+
+		[Fact]
+		public void AFailedSelfCheckIsMailedWhenReportingIsOn()
+		{
+			string mails = Path.Combine(Run, "mail.log");
+			Func<int> count = () => File.ReadAllText(mails).Split(new[] { "failed its self check" }, StringSplitOptions.None).Length - 1;
+			int before = count();
+			Settings.Default["DEBUG_Memory_HighMarkMB"] = -1;
+			using (var form = new XtraMainForm())
+			{
+				form.RunSelfCheck();
+				Thread.Sleep(500);
+				Assert.Equal(before, count());
+				Client.FTPScheduler.Config.EnableMailReporting = true;
+				form.RunSelfCheck();
+				WaitFor(() => count() == before + 1);
+				Assert.Contains("To: admin@localhost", File.ReadAllText(mails));
+				Client.FTPScheduler.Config.SMTPServer = "nowhere.invalid";
+				form.RunSelfCheck();
+				Assert.Contains("Unable to send the self check report", Logger.Trailing.GetText());
+			}
+		}
+
+		[Fact]
+		public void CopyFromOldConfigurationMapsChannelsByAlias()
+		{
+			var old = new DRADAVO.Client.ClientConfig { LocalPath = "/old/root", TCPTimeOut = 7, TransferIntervalIdleMin = 3, EnableMailReporting = true, SMTPServer = "smtp.old", MailRecipients = "ops@old" };
+			old.ChannelConfigs = new[] { new DRADAVO.Client.ChannelConfig { Name = "a", LocalSend = "/old/out", LocalReceive = "/old/in", Patterns = "*.pdf\n*.xml" } };
+			typeof(Config).GetField("_oldClientConfig", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Config.Current, old);
+
+			var a = new DRADAVO.Client.DRADAVO_SOAP.ChannelConfig { Alias = "a", LocalSend = "/new/out" };
+			var b = new DRADAVO.Client.DRADAVO_SOAP.ChannelConfig { Alias = "b", LocalSend = "/new/b", FilePatterns = new[] { "*.jpg" } };
+			var config = new DRADAVO.Client.DRADAVO_SOAP.ClientConfig { LocalRoot = "/new/root", Channels = new[] { a, b } };
+			Config.Current.CopyFromOldConfiguration(config);
+
+			Assert.Equal("/old/root", config.LocalRoot);
+			Assert.Equal(new object[] { 7, 3, true, "smtp.old", "ops@old" }, new object[] { config.TCPTimeOut, config.TransferIntervalIdleMin, config.EnableMailReporting, config.SMTPServer, config.MailRecipients });
+			Assert.Equal(new[] { "/old/out", "/old/in" }, new[] { a.LocalSend, a.LocalReceive });
+			Assert.Equal(new[] { "*.pdf", "*.xml" }, a.FilePatterns);
+			Assert.Equal("/new/b", b.LocalSend);
+			Assert.Equal(new[] { "*.jpg" }, b.FilePatterns);
 		}
 
 		static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)

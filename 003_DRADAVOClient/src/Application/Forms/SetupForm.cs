@@ -17,6 +17,7 @@ namespace DRADAVO.Client.Application.Forms
 		private FlowLayoutPanel pnlButtons;
 		private Button btnOK;
 		private Button btnCancel;
+		private Button btnCopyOld;
 
 		public SetupForm()
 		{
@@ -36,6 +37,7 @@ namespace DRADAVO.Client.Application.Forms
 			this.pnlButtons = new System.Windows.Forms.FlowLayoutPanel();
 			this.btnOK = new System.Windows.Forms.Button();
 			this.btnCancel = new System.Windows.Forms.Button();
+			this.btnCopyOld = new System.Windows.Forms.Button();
 			// 
 			// pnlFields
 			// 
@@ -58,6 +60,7 @@ namespace DRADAVO.Client.Application.Forms
 			// 
 			this.pnlButtons.Controls.Add(this.btnCancel);
 			this.pnlButtons.Controls.Add(this.btnOK);
+			this.pnlButtons.Controls.Add(this.btnCopyOld);
 			this.pnlButtons.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this.pnlButtons.FlowDirection = System.Windows.Forms.FlowDirection.RightToLeft;
 			this.pnlButtons.Height = 34;
@@ -65,6 +68,9 @@ namespace DRADAVO.Client.Application.Forms
 			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnCancel.Text = "Cancel";
+			this.btnCopyOld.AutoSize = true;
+			this.btnCopyOld.Text = "Copy old configuration";
+			this.btnCopyOld.Click += new System.EventHandler(this.btnCopyOld_Click);
 			// 
 			// SetupForm
 			// 
@@ -97,9 +103,37 @@ namespace DRADAVO.Client.Application.Forms
 			return null;
 		}
 
+		/// <summary>
+		/// Copies the older local configuration onto the service's, saves and reloads it; returns
+		/// null when done, else why not.
+		/// </summary>
+		public string CopyOldConfiguration()
+		{
+			DRADAVO_SOAP.ClientConfig config = Config.Current.LoadRemoteConfig();
+			if (config == null)
+				return "Login failed - please enter the login and password first.";
+
+			Config.Current.CopyFromOldConfiguration(config);
+			Config.Current.Save(config);
+			TORTEBEXClient.Current.LoadConfig();
+			return null;
+		}
+
 		private void btnOK_Click(object sender, EventArgs e)
 		{
-			string error = Apply(txtLogin.Text, txtPassword.Text, txtLocalRoot.Text);
+			Finish(Apply(txtLogin.Text, txtPassword.Text, txtLocalRoot.Text));
+		}
+
+		private void btnCopyOld_Click(object sender, EventArgs e)
+		{
+			Finish(CopyOldConfiguration());
+		}
+
+		/// <summary>
+		/// Closes with OK, or shows why not and stays open.
+		/// </summary>
+		private void Finish(string error)
+		{
 			if (error != null)
 			{
 				MessageBox.Show(this, error, Text);
