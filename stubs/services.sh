@@ -32,7 +32,6 @@ start_ftp() {
 }
 
 start_service() {
-	running "$RUN/service.pid" && return
 	mkdir -p "$RUN/data" "$RUN/client/root"
 	for seed in "$STUBS"/TORTEBEXServices/*.xml; do
 		data="$RUN/data/$(basename "$seed")"
@@ -43,6 +42,7 @@ start_service() {
 		done
 	done
 	chown -R nobody:nogroup "$RUN/ftproot"
+	running "$RUN/service.pid" && return
 	dotnet build -v q -nologo "$STUBS/TORTEBEXServices" -o "$RUN/service" >/dev/null
 	nohup mono "$RUN/service/TORTEBEXServices.exe" "$STUBS/accounts" "$RUN/data" "$RUN/ftproot" > "$RUN/service.log" 2>&1 &
 	echo $! > "$RUN/service.pid"
