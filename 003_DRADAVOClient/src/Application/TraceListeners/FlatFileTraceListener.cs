@@ -70,7 +70,8 @@ namespace DRADAVO.Client.Application.TraceListeners {
 		private string CreateFilename(DateTime date) {
 			// Inserts the date before the file name's extension. Example: log.txt with date
 			// 01/02/2024 becomes "log 2024-02-01.txt".
-			return Path.Combine(Path.GetDirectoryName(_filenameTemplate), Path.GetFileNameWithoutExtension(_filenameTemplate) + " " + date.ToString("yyyy-MM-dd") + Path.GetExtension(_filenameTemplate));
+			string name = Path.GetFileNameWithoutExtension(_filenameTemplate) + " " + date.ToString("yyyy-MM-dd");
+			return Path.Combine(Path.GetDirectoryName(_filenameTemplate), name + Path.GetExtension(_filenameTemplate));
 		}
 
 		private void CreateNewStream() {
