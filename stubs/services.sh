@@ -61,6 +61,7 @@ start_smtp() {
 stop() {
 	for pid in "$RUN"/*.pid; do
 		[ -f "$pid" ] && kill "$(cat "$pid")" 2>/dev/null || true
+		for _ in $(seq 50); do running "$pid" || break; sleep 0.1; done
 		rm -f "$pid"
 	done
 }
