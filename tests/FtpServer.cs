@@ -19,12 +19,11 @@ namespace DRADAVO.Tests
 		/// <summary>
 		/// Writes a file into the FTP root for the server to serve.
 		/// </summary>
-		public static string Put(string remotePath, byte[] data)
+		public static void Put(string remotePath, byte[] data)
 		{
 			string full = Root + remotePath;
 			Directory.CreateDirectory(Path.GetDirectoryName(full));
 			File.WriteAllBytes(full, data);
-			return full;
 		}
 	}
 
