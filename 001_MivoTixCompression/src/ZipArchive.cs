@@ -168,6 +168,9 @@ namespace MivoTix.Compression
 				}
 				catch (Exception ex)
 				{
+					// The entry's data has overwritten the central directory: write it again
+					// before the failure may be passed on.
+					Update();
 					if (!Recover(entry, ex))
 					{
 						break;

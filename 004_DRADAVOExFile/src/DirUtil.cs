@@ -114,10 +114,9 @@ namespace DRADAVO.ExFile
 
         public static bool FilePatternMatch(string filePattern, string filename)
         {
-            // Converts a wildcard into an anchored regex: "." becomes a literal dot that may be
-            // absent and "*" becomes ".*". The regex is anchored only at the start, so "*.txt"
-            // also matches "a.txt.bak".
-            string mask = @"\A" + filePattern.Replace(".", @"\.<qmark>").Replace("*", ".*").Replace("?", ".(1)?").Replace("<qmark>", "?");
+            // Converts a wildcard into a regex anchored at both ends: "." becomes a literal dot
+            // that may be absent and "*" becomes ".*", so "*.txt" matches "a.txt", not "a.txt.bak".
+            string mask = @"\A" + filePattern.Replace(".", @"\.<qmark>").Replace("*", ".*").Replace("?", ".(1)?").Replace("<qmark>", "?") + @"\z";
             return Regex.Match(filename, mask, RegexOptions.IgnoreCase).Success;
         }
 

@@ -159,16 +159,21 @@ namespace DRADAVO.Tests.Compression
 				// a file deleted just before it is written fails: without a handler it throws,
 				// Skip goes on with the next entry, Abort stops
 				string g = Path.Combine(dir.Path, "g");
+				var stream = new MemoryStream();
 				Func<ZipFailEventHandler, int> addWithVanishingFile = handler =>
 				{
 					dir.File(Path.Combine("g", "a.txt"));
 					dir.File(Path.Combine("g", "b.txt"));
-					var failing = new ZipArchive(new MemoryStream());
+					stream = new MemoryStream();
+					var failing = new ZipArchive(stream);
+					failing.Entries.Add(new ZipEntry(dir.File("had.txt")));
 					failing.Progress += (s, e) => { if (e.Current == 1) File.Delete(Path.Combine(dir.Path, e.Entry.FileName)); };
 					if (handler != null) failing.Fail += handler;
 					return failing.Entries.Add(new ZipEntry(g), true);
 				};
 				Assert.ThrowsAny<IOException>(() => addWithVanishingFile(null));
+				// the archive still opens, with what it had and what was added before the failure
+				Assert.Equal(new[] { "g/", "had.txt" }, Names(new ZipArchive(new MemoryStream(stream.ToArray()))));
 				Assert.Equal(2, addWithVanishingFile((s, e) => e.RecoveryAction = ZipRecoveryAction.Skip));
 				Assert.Equal(1, addWithVanishingFile((s, e) => { Assert.NotNull(e.Exception); }));
 			}

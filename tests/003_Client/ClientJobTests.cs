@@ -87,15 +87,18 @@ namespace DRADAVO.Tests.Client
 			Settings.Default["DRADAVO_FTP_Compression"] = compression;
 			string name = "photo" + compression + ".jpg";
 			File.WriteAllBytes(Path.Combine(Channel, "Send", name), new byte[70000]);
+			File.WriteAllBytes(Path.Combine(Channel, "Send", "empty" + name), new byte[0]);
 			File.WriteAllText(Path.Combine(Channel, "Send", "letter.doc"), "stays");
 			Client.Start();
 			Client.Transfer();
-			WaitFor(() => File.Exists(Path.Combine(Remote, "tx", name)) && !Client.FTPScheduler.IsTransfering);
+			WaitFor(() => File.Exists(Path.Combine(Remote, "tx", name)) && File.Exists(Path.Combine(Remote, "tx", "empty" + name)) && !Client.FTPScheduler.IsTransfering);
 			Assert.Equal(70000, new FileInfo(Path.Combine(Remote, "tx", name)).Length);
-			Assert.False(File.Exists(Path.Combine(Channel, "Send", name)));
+			Assert.Equal(0, new FileInfo(Path.Combine(Remote, "tx", "empty" + name)).Length);
+			Assert.False(File.Exists(Path.Combine(Channel, "Send", name)) || File.Exists(Path.Combine(Channel, "Send", "empty" + name)));
 			Assert.True(File.Exists(Path.Combine(Channel, "Send", "letter.doc")));
 			Assert.Equal(compression, Logger.Trailing.GetText().Contains("ModeZ Compression Enabled"));
 			File.Delete(Path.Combine(Remote, "tx", name));
+			File.Delete(Path.Combine(Remote, "tx", "empty" + name));
 		}
 
 		[Fact]

@@ -43,7 +43,7 @@ namespace DRADAVO.Tests.ExFile
 		[Theory]
 		[InlineData("*.txt", "a.txt", true)]
 		[InlineData("*.txt", "A.TXT", true)]
-		[InlineData("*.txt", "a.txt.bak", true)]
+		[InlineData("*.txt", "a.txt.bak", false)]
 		[InlineData("*.txt", "a.doc", false)]
 		[InlineData("a?c", "abc", true)]
 		[InlineData("abc.", "abc", true)]

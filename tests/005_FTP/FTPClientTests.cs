@@ -135,8 +135,7 @@ namespace DRADAVO.Tests.FTP
 			{
 				client.Connect(FtpServer.Host);
 				client.CmdLogin(FtpServer.Login, FtpServer.Password);
-				// SIZE of a missing file reads as 0, so only a non-empty local file reaches RETR
-				Assert.Throws<FtpClientException>(() => client.CmdDownload("missing.bin", dir.File("m"), new FTPProgress()));
+				Assert.Throws<FtpClientException>(() => client.CmdDownload("missing.bin", Path.Combine(dir.Path, "m"), new FTPProgress()));
 				Assert.Throws<FtpClientException>(() => client.CmdDelete("missing.bin"));
 				Assert.Throws<FtpClientException>(() => client.CmdCurrentDirectory("x\r\nDELE y"));
 				Assert.Throws<FtpClientException>(() => client.CmdUpload(Path.Combine(dir.Path, "none"), "n", new FTPProgress()));

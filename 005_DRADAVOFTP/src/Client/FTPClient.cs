@@ -285,9 +285,9 @@ namespace DRADAVO.FTP.Client
 		/// </summary>
 		public Int64 CmdSize(string remFilename)
 		{
-			// Returns 0 for files the server reports as missing, so a missing remote file looks
-			// like an empty one.
-			if (!ExecCommand("SIZE " + remFilename, "213", false)) return 0;
+			// Returns -1 for files the server reports as missing, so a missing remote file is
+			// not taken for an empty one.
+			if (!ExecCommand("SIZE " + remFilename, "213", false)) return -1;
 			return Int64.Parse(_lastreply.Substring(4));
 		}
 
