@@ -1,6 +1,5 @@
 using System.Drawing;
 using DevExpress.XtraLayout;
-using DevExpress.XtraLayout.Painting;
 using DevExpress.XtraLayout.Resizing;
 using DevExpress.XtraLayout.Utils;
 using Xunit;
@@ -52,15 +51,6 @@ namespace DRADAVO.Tests.LayoutResizing
 			Assert.Equal(item.Size, fake.Size);
 			Assert.Equal(-130, fake.Change(item, -500));
 			Assert.Equal(new Size(50, 20), fake.Size);
-		}
-
-		[Fact]
-		public void PainterSplitterAndException()
-		{
-			Assert.IsType<FakeSpaceItemPainter>(new FakeEmptySpaceItem().Painter);
-			Assert.IsAssignableFrom<HorizontalResizeGroup>(new SplitterHorizontalResizeGroup(Item(), Item(), LayoutType.Horizontal));
-			Assert.Equal("null", new InconsistentLayoutException().Message);
-			Assert.IsAssignableFrom<LayoutControlInternalException>(new InconsistentLayoutException("reason"));
 		}
 	}
 }

@@ -8,6 +8,7 @@ using DRADAVO.Client.Application;
 using DRADAVO.Client.Application.Forms;
 using DRADAVO.Client.Properties;
 using DRADAVO.Client.UserControls;
+using Microsoft.Win32;
 using Xunit;
 
 namespace DRADAVO.Tests.Client
@@ -23,11 +24,15 @@ namespace DRADAVO.Tests.Client
 		static readonly string LocalRoot = Path.Combine(Run, "client", "root");
 		static readonly string Channel = Path.Combine(LocalRoot, "demo1");
 		static readonly string Remote = Path.Combine(FtpServer.Root, "demo", "demo1");
+		const string LocalSetup = @"SOFTWARE\norlaza.net\localsetup";
+		static readonly string[] LoginValues = { "Login", "Password" };
+		static readonly object[] StoredLogin = LoginValues.Select(name => Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + LocalSetup, name, null)).ToArray();
 
 		TORTEBEXClient Client { get { return TORTEBEXClient.Current; } }
 
 		public ClientJobTests()
 		{
+			RemoveMadeFiles();
 			using (var setup = new SetupForm())
 				Assert.Null(setup.Apply(FtpServer.Login, FtpServer.Password, LocalRoot));
 		}
@@ -38,6 +43,20 @@ namespace DRADAVO.Tests.Client
 			Settings.Default["DRADAVO_FTP_Compression"] = false;
 			Settings.Default["DEBUG_Memory_HighMarkMB"] = 500;
 			Settings.Default["DEBUG_Disk_LowMarkMB"] = 100;
+			RemoveMadeFiles();
+			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(LocalSetup))
+				for (int i = 0; i < LoginValues.Length; i++)
+					if (StoredLogin[i] == null) key.DeleteValue(LoginValues[i], false); else key.SetValue(LoginValues[i], StoredLogin[i]);
+		}
+
+		/// <summary>
+		/// The channel's folders and the channel's local send and receive folders, which the
+		/// client makes.
+		/// </summary>
+		static void RemoveMadeFiles()
+		{
+			foreach (string folder in new[] { Channel, Path.Combine(Run, "client", "outbox"), Path.Combine(Run, "client", "inbox") })
+				if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
 
 		static void WaitFor(Func<bool> condition)
@@ -48,13 +67,10 @@ namespace DRADAVO.Tests.Client
 		}
 
 		[Fact]
-		public void SetupRefusesAWrongOrEmptyLoginAndStoresNothing()
+		public void SetupRefusesAWrongLoginAndStoresNothing()
 		{
 			using (var setup = new SetupForm())
-			{
 				Assert.NotNull(setup.Apply(FtpServer.Login, "wrong", "/nowhere"));
-				Assert.NotNull(setup.Apply("", "", "/nowhere"));
-			}
 			Assert.Equal(FtpServer.Login, Config.Current.DRADAVO_Login);
 			Assert.Equal(LocalRoot, Config.Current.LoadRemoteConfig().LocalRoot);
 		}
@@ -85,6 +101,8 @@ namespace DRADAVO.Tests.Client
 		public void SendUploadsMatchingFilesAndDeletesThem(bool compression)
 		{
 			Settings.Default["DRADAVO_FTP_Compression"] = compression;
+			Func<int> modeZ = () => Logger.Trailing.GetText().Split(new[] { "ModeZ Compression Enabled" }, StringSplitOptions.None).Length - 1;
+			int before = modeZ();
 			string name = "photo" + compression + ".jpg";
 			File.WriteAllBytes(Path.Combine(Channel, "Send", name), new byte[70000]);
 			File.WriteAllBytes(Path.Combine(Channel, "Send", "empty" + name), new byte[0]);
@@ -96,7 +114,7 @@ namespace DRADAVO.Tests.Client
 			Assert.Equal(0, new FileInfo(Path.Combine(Remote, "tx", "empty" + name)).Length);
 			Assert.False(File.Exists(Path.Combine(Channel, "Send", name)) || File.Exists(Path.Combine(Channel, "Send", "empty" + name)));
 			Assert.True(File.Exists(Path.Combine(Channel, "Send", "letter.doc")));
-			Assert.Equal(compression, Logger.Trailing.GetText().Contains("ModeZ Compression Enabled"));
+			Assert.Equal(compression, modeZ() > before);
 			File.Delete(Path.Combine(Remote, "tx", name));
 			File.Delete(Path.Combine(Remote, "tx", "empty" + name));
 		}

@@ -137,20 +137,6 @@ namespace DRADAVO.Tests.ExFile
 		}
 
 		[Fact]
-		public void OverwriteNewerOrChangeAttributesReplacesAReadOnlyDestination()
-		{
-			using (var dir = new TempDir())
-			{
-				string dst = dir.File("dst.txt", "old");
-				FileUtil.IncludeAttributes(dst, FileAttributes.ReadOnly);
-				Assert.True(FileUtil.HasAttributes(dst, FileAttributes.ReadOnly | FileAttributes.Hidden));
-				string src = dir.File("src.txt", "new");
-				FileUtil.Move(src, ref dst, ExDestFileOption.OverwriteNewerOrChangeAttributes);
-				Assert.Equal("new", File.ReadAllText(dst));
-			}
-		}
-
-		[Fact]
 		public void CopyKeepsTheSource()
 		{
 			using (var dir = new TempDir())

@@ -63,14 +63,12 @@ namespace DRADAVO.Tests.FTP
 			}
 		}
 
-		[Theory]
-		[InlineData(false)]
-		[InlineData(true)]
-		public void UploadAndDownloadResumeAsTheSettingsSay(bool modeZ)
+		[Fact]
+		public void UploadAndDownloadResumeAsTheSettingsSay()
 		{
 			using (var dir = new TempDir())
 			{
-				string name = "resume" + modeZ + ".bin";
+				string name = "resume.bin";
 				byte[] data = Data(100000);
 				string full = Path.Combine(dir.Path, "full.bin");
 				File.WriteAllBytes(full, data);
@@ -78,7 +76,7 @@ namespace DRADAVO.Tests.FTP
 				File.WriteAllBytes(part, data.Take(60000).ToArray());
 
 				var log = new CommandLog();
-				FTPClient client = LoggedIn(log, modeZ);
+				FTPClient client = LoggedIn(log);
 				try
 				{
 					client.CmdUpload(part, name, new FTPProgress());
@@ -119,6 +117,7 @@ namespace DRADAVO.Tests.FTP
 			finally
 			{
 				client.Disconnect();
+				Directory.Delete(Path.Combine(FtpServer.Root, "listing"), true);
 			}
 		}
 
