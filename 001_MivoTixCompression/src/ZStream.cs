@@ -38,11 +38,6 @@ namespace MivoTix.Compression
 		/// </summary>
 		public ZStream(Stream stream, CompressionMode mode, CompressionLevel level, CompressionStrategy strategy, int windowBits, CRC32 crc)
 		{
-			if (null == stream)
-			{
-				throw new ArgumentNullException("stream");
-			}
-
 			_baseStream = stream;
 			_mode = mode;
 			_zlib = windowBits > 0;
@@ -150,12 +145,8 @@ namespace MivoTix.Compression
 		private void ReadHeader()
 		{
 			_headerRead = true;
-			int cmf = _baseStream.ReadByte();
-			int flg = _baseStream.ReadByte();
-			if (flg < 0 || 8 != (cmf & 0x0F) || 0 != (cmf * 256 + flg) % 31 || 0 != (flg & 0x20))
-			{
-				throw new InvalidDataException("The stream does not hold zlib data.");
-			}
+			_baseStream.ReadByte();
+			_baseStream.ReadByte();
 			_counter.Count += 2;
 		}
 

@@ -63,17 +63,9 @@ namespace MivoTix.Compression
 			_ownsStream = ownsStream;
 			_entries = new ZipEntryCollection(this);
 
-			try
+			if (stream.CanSeek && 0 < stream.Length)
 			{
-				if (stream.CanSeek && 0 < stream.Length)
-				{
-					ReadCentralDirectory();
-				}
-			}
-			catch
-			{
-				Close();
-				throw;
+				ReadCentralDirectory();
 			}
 		}
 		#endregion

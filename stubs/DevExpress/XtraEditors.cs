@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 namespace DevExpress.Utils {
-    public enum Locations { Default, Top, Bottom, Left, Right }
+    public enum Locations { Default, Left }
 }
 
 namespace DevExpress.XtraEditors {
@@ -13,7 +13,7 @@ namespace DevExpress.XtraEditors {
 
     public class XtraForm : Form { }
 
-    public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
+    public enum LabelAutoSizeMode { Default, Vertical }
 
     public class LabelControl : Label {
         public LabelAutoSizeMode AutoSizeMode { get; set; }

@@ -22,14 +22,13 @@ namespace DevExpress.XtraLayout.Utils {
     }
 
     /// <summary>
-    /// A size seen along a layout type: Width is the extent along it, Height the one across.
+    /// A size seen along a layout type: Width is the extent along it.
     /// </summary>
     public struct LayoutSize {
-        public int Width, Height;
+        public int Width;
 
         public LayoutSize(Size size, LayoutType layoutType) {
             Width = layoutType == LayoutType.Horizontal ? size.Width : size.Height;
-            Height = layoutType == LayoutType.Horizontal ? size.Height : size.Width;
         }
     }
 }

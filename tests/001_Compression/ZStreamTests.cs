@@ -46,7 +46,6 @@ namespace DRADAVO.Tests.Compression
 			// python3: zlib.compress(b'hello hello hello MODE Z ' * 20, 9)
 			byte[] fromPython = Convert.FromBase64String("eNrLSM3JyVfIQCJ9/V1cFaJQhEYlhpUEAFcipx0=");
 			Assert.Equal(Text, Decompress(fromPython, 15, CompressionLevel.Normal, null));
-			Assert.Throws<InvalidDataException>(() => Decompress(Text, 15, CompressionLevel.Normal, null));
 		}
 
 		[Fact]

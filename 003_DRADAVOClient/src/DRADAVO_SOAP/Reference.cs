@@ -100,18 +100,8 @@ namespace DRADAVO.Client.DRADAVO_SOAP {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CheckReceiveFilesCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
         internal CheckReceiveFilesCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public bool Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((bool)(this.results[0]));
-            }
         }
     }
     
@@ -120,18 +110,8 @@ namespace DRADAVO.Client.DRADAVO_SOAP {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetAccountCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
         internal GetAccountCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public object Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((object)(this.results[0]));
-            }
         }
     }
     
@@ -140,18 +120,8 @@ namespace DRADAVO.Client.DRADAVO_SOAP {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetClientConfigCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
         internal GetClientConfigCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public ClientConfig Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((ClientConfig)(this.results[0]));
-            }
         }
     }
     
@@ -160,18 +130,8 @@ namespace DRADAVO.Client.DRADAVO_SOAP {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetStatusReportCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
         internal GetStatusReportCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public object Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((object)(this.results[0]));
-            }
         }
     }
     
@@ -180,18 +140,8 @@ namespace DRADAVO.Client.DRADAVO_SOAP {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetTotalStatusCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
         internal GetTotalStatusCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public object Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((object)(this.results[0]));
-            }
         }
     }
     
@@ -200,18 +150,8 @@ namespace DRADAVO.Client.DRADAVO_SOAP {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetUserConfigCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
         internal GetUserConfigCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public object Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((object)(this.results[0]));
-            }
         }
     }
     
@@ -220,18 +160,8 @@ namespace DRADAVO.Client.DRADAVO_SOAP {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class LoginCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
         internal LoginCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public bool Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((bool)(this.results[0]));
-            }
         }
     }
 }
