@@ -145,9 +145,8 @@ namespace MivoTix.Compression
 		private void ReadHeader()
 		{
 			_headerRead = true;
-			_baseStream.ReadByte();
-			_baseStream.ReadByte();
-			_counter.Count += 2;
+			_counter.ReadByte();
+			_counter.ReadByte();
 		}
 
 		public override void Write(byte[] buffer, int offset, int count)

@@ -68,8 +68,8 @@ namespace DRADAVO.Client.Application.TraceListeners {
 		}
 
 		private string CreateFilename(DateTime date) {
-			// Inserts the date before the file name's extension. Example: log.txt with date
-			// 01/02/2024 becomes "log 2024-02-01.txt".
+			// Inserts the date before the file name's extension. Example: log.txt on
+			// 1 February 2024 becomes "log 2024-02-01.txt".
 			string name = Path.GetFileNameWithoutExtension(_filenameTemplate) + " " + date.ToString("yyyy-MM-dd");
 			return Path.Combine(Path.GetDirectoryName(_filenameTemplate), name + Path.GetExtension(_filenameTemplate));
 		}
