@@ -1,6 +1,8 @@
 using System.Xml.Serialization;
 using Microsoft.Win32;
 using System.Net;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace DRADAVO.Client
 {
@@ -77,9 +79,9 @@ namespace DRADAVO.Client
     {
       get 
       {
-          // The registry value is used when present; otherwise the account name from the older
-          // configuration is returned.
-          string login =  (string)Registry.GetValue(localSetupKey, "Login", _oldClientConfig.AccountName);
+          // The registry value is used when present; otherwise (also when the key was never made)
+          // the account name from the older configuration is returned.
+          string login =  (string)Registry.GetValue(localSetupKey, "Login", null) ?? _oldClientConfig.AccountName;
           return login;
       }
       set { Registry.SetValue(localSetupKey, "Login", value); }
@@ -88,10 +90,12 @@ namespace DRADAVO.Client
     {
       get
       {
-          string pwd = (string)Registry.GetValue(localSetupKey, "Password", _oldClientConfig.AccountPassword);
-          return pwd;
+          // Stored encrypted for the current user; without a stored value the older configuration's
+          // password is returned.
+          byte[] pwd = Registry.GetValue(localSetupKey, "Password", null) as byte[];
+          return pwd == null ? _oldClientConfig.AccountPassword : Encoding.UTF8.GetString(ProtectedData.Unprotect(pwd, null, DataProtectionScope.CurrentUser));
       }
-      set { Registry.SetValue(localSetupKey, "Password", value); }
+      set { Registry.SetValue(localSetupKey, "Password", ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser)); }
     }
 
     //Returns configuration from the FTC service if such exists

@@ -98,11 +98,11 @@ namespace DRADAVO.Client {
 
 		public DateTime LastActive {
 			get {
-				// This returns the earlier of the two times, not the later one.
+				// The later of the two times: the channel was last active when either direction was.
 				if (_ftpTaskTx.TaskProgress.LastActive > _ftpTaskRx.TaskProgress.LastActive) {
-					return _ftpTaskRx.TaskProgress.LastActive;
-				} else {
 					return _ftpTaskTx.TaskProgress.LastActive;
+				} else {
+					return _ftpTaskRx.TaskProgress.LastActive;
 				}
 			}
 		}

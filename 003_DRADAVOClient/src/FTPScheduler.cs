@@ -92,12 +92,12 @@ namespace DRADAVO.Client
 
       foreach (DRADAVO.Client.DRADAVO_SOAP.ChannelConfig cn in _cfg.Channels)
       {
-        FTPChannel ftp = new FTPChannel(_cfg, cn);
-            
         // A channel whose setup throws is logged and left out of Channels, but tasks already added
         // for it before the failure stay registered.
         try
         {
+            FTPChannel ftp = new FTPChannel(_cfg, cn);
+
             //Creates new background task for cleaning old backup file
             //from local channel's backup directory
             if (Settings.Default.Background_Enable_BackupCleanup)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using DRADAVO.Client;
@@ -72,6 +73,8 @@ namespace DRADAVO.Tests.Client
 			using (var setup = new SetupForm())
 				Assert.NotNull(setup.Apply(FtpServer.Login, "wrong", "/nowhere"));
 			Assert.Equal(FtpServer.Login, Config.Current.DRADAVO_Login);
+			byte[] stored = Assert.IsType<byte[]>(Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + LocalSetup, "Password", null));
+			Assert.DoesNotContain(FtpServer.Password, Encoding.UTF8.GetString(stored));
 			Assert.Equal(LocalRoot, Config.Current.LoadRemoteConfig().LocalRoot);
 		}
 
@@ -84,6 +87,12 @@ namespace DRADAVO.Tests.Client
 				Assert.True(Directory.Exists(Path.Combine(Channel, folder)));
 			Assert.Equal(60000, Client.FTPScheduler.TransferIntervalMilliseconds);
 			Assert.Equal("demo@localhost", Client.ClientName);
+
+			var service = (System.Web.Services.Protocols.SoapHttpClientProtocol)typeof(Config).GetField("_cl_service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Config.Current);
+			string url = service.Url;
+			service.Url = "http://localhost:1/";
+			try { Assert.False(Client.LoadConfig()); }
+			finally { service.Url = url; }
 		}
 
 		[Fact]
@@ -165,7 +174,7 @@ namespace DRADAVO.Tests.Client
 			Settings.Default["DEBUG_Disk_LowMarkMB"] = int.MaxValue;
 			Assert.False(Client.SelfCheck());
 			Settings.Default["DEBUG_Disk_LowMarkMB"] = 100;
-			Client.FTPScheduler.Channels[0].TaskProgressTx.LastActive = DateTime.Now.AddHours(-2);
+			Client.FTPScheduler.Channels[0].TaskProgressTx.LastActive = Client.FTPScheduler.Channels[0].TaskProgressRx.LastActive = DateTime.Now.AddHours(-2);
 			Assert.False(Client.SelfCheck());
 			string log = Logger.Trailing.GetText();
 			foreach (string warning in new[] { "Possibly high memory usage", "Low disk space", "has not been updated for an hour: Demo channel" })
@@ -197,7 +206,7 @@ namespace DRADAVO.Tests.Client
 		[Fact]
 		public void CopyFromOldConfigurationMapsChannelsByAlias()
 		{
-			var old = new DRADAVO.Client.ClientConfig { LocalPath = "/old/root", TCPTimeOut = 7, TransferIntervalIdleMin = 3, EnableMailReporting = true, SMTPServer = "smtp.old", MailRecipients = "ops@old" };
+			var old = new DRADAVO.Client.ClientConfig { AccountName = FtpServer.Login, AccountPassword = FtpServer.Password, LocalPath = "/old/root", TCPTimeOut = 7, TransferIntervalIdleMin = 3, EnableMailReporting = true, SMTPServer = "smtp.old", MailRecipients = "ops@old" };
 			old.ChannelConfigs = new[] { new DRADAVO.Client.ChannelConfig { Name = "a", LocalSend = "/old/out", LocalReceive = "/old/in", Patterns = "*.pdf\n*.xml" } };
 			typeof(Config).GetField("_oldClientConfig", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Config.Current, old);
 
@@ -212,6 +221,11 @@ namespace DRADAVO.Tests.Client
 			Assert.Equal(new[] { "*.pdf", "*.xml" }, a.FilePatterns);
 			Assert.Equal("/new/b", b.LocalSend);
 			Assert.Equal(new[] { "*.jpg" }, b.FilePatterns);
+
+			// with no login stored on this machine, the old configuration's account signs in
+			Registry.LocalMachine.DeleteSubKeyTree(LocalSetup);
+			Assert.Equal(FtpServer.Login, Config.Current.DRADAVO_Login);
+			Assert.NotNull(Config.Current.LoadRemoteConfig());
 		}
 
 		static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)

@@ -62,6 +62,7 @@ namespace DRADAVO.Client.Application
 			catch (Exception exn)
 			{
 				Logger.LogCritical(exn.ToString());
+				return false;
 			}
 			Logger.LogInformation("Configuration loaded");
 

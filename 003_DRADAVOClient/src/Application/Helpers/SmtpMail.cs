@@ -7,8 +7,9 @@ namespace DRADAVO.Client.Application.Helpers {
 		/// A new client per call, so no connection is kept between mails.
 		/// </summary>
 		public static void SendMail(String smtpserver, String from, String recipient, String subject, String message) {
-			SmtpClient mailClient = new SmtpClient(smtpserver);
-			mailClient.Send(from, recipient, subject, message);
+			using (SmtpClient mailClient = new SmtpClient(smtpserver)) {
+				mailClient.Send(from, recipient, subject, message);
+			}
 		}
 	}
 }

@@ -93,6 +93,15 @@ namespace DRADAVO.Client.Application.TraceListeners {
 			_streamWriter = null;
 		}
 
+		/// <summary>
+		/// Closes the day's file; a later write opens it again.
+		/// </summary>
+		protected override void Dispose(bool disposing) {
+			CloseCurrentStream();
+			_currentFileDate = DateTime.MinValue;
+			base.Dispose(disposing);
+		}
+
 		public override void Write(string message) {
 			GetStreamWriter().Write(message);
 		}
