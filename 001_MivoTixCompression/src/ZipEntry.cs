@@ -552,10 +552,13 @@ namespace MivoTix.Compression
 			else if (stream.CanSeek)
 			{
 				// Ready to write out Data, we have all the information now
+				long endPosition = stream.Position;
 				stream.Seek (currentPosition, SeekOrigin.Begin);
 				localHeader = GetLocalFileHeader();
 				_localFileHeader = localHeader;
 				localHeader.Write (stream);
+				// Back to the end of the data, where the next entry or the central directory goes
+				stream.Seek (endPosition, SeekOrigin.Begin);
 			}
 			else
 			{

@@ -204,15 +204,13 @@ namespace MivoTix.Compression
 
         internal int CentralHeaderSize 
         {
-            // The 34 counts only the fixed fields after the 4-byte signature; the full fixed part
-            // is 46 bytes, so a caller using this as an on-disk length must add the signature
-            // separately. Lengths are string character counts, which match the ASCII byte counts
-            // written by Write.
+            // The fixed part, signature included, is 46 bytes. Lengths are string character
+            // counts, which match the ASCII byte counts written by Write.
             get	{
 					return (ushort)(null == FileName ? 0 : FileName.Length) + // file name length
 						   (ushort)(null == ExtraField  ? 0 : ExtraField.Length ) + // extra field length
 						   (ushort)(null == FileComment  ? 0 : FileComment.Length ) + 
-						   34; // var-fix fields 34 bytes long
+						   46; // var-fix fields 46 bytes long
             }
         }
 
@@ -451,12 +449,11 @@ namespace MivoTix.Compression
         internal string ArchiveComment;
 
         /// <summary>
-        /// The 20 counts the fixed fields after the signature (the full fixed record is 22 bytes
-        /// including the 4-byte signature and excluding the comment length pair).
+        /// The fixed record, signature and comment length included, is 22 bytes.
         /// </summary>
         internal int Length 
         { 
-            get { return (ushort)(null == ArchiveComment ? 0 : ArchiveComment.Length) + 20;} 
+            get { return (ushort)(null == ArchiveComment ? 0 : ArchiveComment.Length) + 22;} 
         }
         internal EndOfCentralDirectory()
         {
