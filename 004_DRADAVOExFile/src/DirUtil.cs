@@ -114,9 +114,10 @@ namespace DRADAVO.ExFile
 
         public static bool FilePatternMatch(string filePattern, string filename)
         {
-            // Converts a wildcard into a regex anchored at both ends: "." becomes a literal dot
-            // that may be absent and "*" becomes ".*", so "*.txt" matches "a.txt", not "a.txt.bak".
-            string mask = @"\A" + filePattern.Replace(".", @"\.<qmark>").Replace("*", ".*").Replace("?", ".(1)?").Replace("<qmark>", "?") + @"\z";
+            // Converts a wildcard into a regex anchored at both ends: "." becomes a literal dot,
+            // which may be absent only when nothing but "*" follows it, and "*" becomes ".*", so
+            // "*.txt" matches "a.txt", not "a.txt.bak" or "atxt", and "*.*" matches every name.
+            string mask = @"\A" + Regex.Replace(filePattern, @"\.(?=\**$)", "<qmark>").Replace(".", @"\.").Replace("*", ".*").Replace("?", ".(1)?").Replace("<qmark>", @"\.?") + @"\z";
             return Regex.Match(filename, mask, RegexOptions.IgnoreCase).Success;
         }
 
@@ -190,9 +191,9 @@ namespace DRADAVO.ExFile
         private static void DeleteEmptyFolders(string path)
         {
             List<string> dirs = new List<string>(Directory.GetDirectories(path, "*.*", SearchOption.AllDirectories));
-            // Ordinal sort puts a parent before its children, so a parent that still holds empty
-            // subfolders fails to delete and is left in place.
-            dirs.Sort((a, b) => string.CompareOrdinal(a, b));
+            // Reverse ordinal sort puts children before their parent, so nested empty folders
+            // are deleted from the inside out.
+            dirs.Sort((a, b) => string.CompareOrdinal(b, a));
 
             foreach (string dir in dirs)
             {

@@ -45,6 +45,8 @@ namespace DRADAVO.Tests.ExFile
 		[InlineData("*.txt", "A.TXT", true)]
 		[InlineData("*.txt", "a.txt.bak", false)]
 		[InlineData("*.txt", "a.doc", false)]
+		[InlineData("*.txt", "atxt", false)]
+		[InlineData("*.*", "README", true)]
 		[InlineData("a?c", "abc", true)]
 		[InlineData("abc.", "abc", true)]
 		public void FilePatternMatchFollowsTheWildcardRules(string pattern, string name, bool expected)
