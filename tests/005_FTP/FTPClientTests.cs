@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using DRADAVO.FTP.Client;
 using DRADAVO.FTP.Helpers;
 using DRADAVO.FTP.Properties;
@@ -89,6 +92,14 @@ namespace DRADAVO.Tests.FTP
 					client.CmdDownload(name, part, new FTPProgress());
 					Assert.Contains(">>REST " + (60000 - Settings.Default.Data_RecieveResume_KB * 1024), log.Lines);
 					Assert.Equal(data, File.ReadAllBytes(part));
+
+					// a larger file on the other side is no part of this one: the transfer starts over
+					string small = Path.Combine(dir.Path, "small.bin");
+					File.WriteAllBytes(small, Data(50000));
+					client.CmdUpload(small, name, new FTPProgress());
+					Assert.Equal(Data(50000), File.ReadAllBytes(Path.Combine(FtpServer.Root, name)));
+					client.CmdDownload(name, full, new FTPProgress());
+					Assert.Equal(Data(50000), File.ReadAllBytes(full));
 					client.CmdDelete(name);
 				}
 				finally
@@ -141,6 +152,34 @@ namespace DRADAVO.Tests.FTP
 				client.Disconnect();
 			}
 			Assert.Throws<FtpClientException>(() => client.CmdQuit());
+		}
+
+		[Fact]
+		public void ABlankReplyLineIsReadAndAClosedConnectionRaisesFtpClientException()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			var client = new FTPClient(null);
+			typeof(FTPClient).GetField("_port", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, ((IPEndPoint)listener.LocalEndpoint).Port);
+			var server = System.Threading.Tasks.Task.Run(() =>
+			{
+				using (TcpClient connection = listener.AcceptTcpClient())
+				{
+					byte[] greeting = System.Text.Encoding.ASCII.GetBytes("220-Welcome\r\n\r\n220 Ready\r\n");
+					connection.GetStream().Write(greeting, 0, greeting.Length);
+					new StreamReader(connection.GetStream()).ReadLine();
+				}
+			});
+			try
+			{
+				client.Connect("localhost");
+				Assert.Throws<FtpClientException>(() => client.CmdCurrentDirectory("/"));
+			}
+			finally
+			{
+				client.Disconnect();
+				listener.Stop();
+			}
 		}
 	}
 

@@ -141,7 +141,10 @@ namespace DRADAVO.FTP.Client
 
 		private string ReadLine()
 		{
-			return _commandReader.ReadLine();
+			string s = _commandReader.ReadLine();
+			// null: the server closed the connection
+			if (s == null) throw new FtpClientException("Connection closed by server");
+			return s;
 		}
 
 		private void WriteLine(string s)
@@ -194,10 +197,11 @@ namespace DRADAVO.FTP.Client
 			_lastreply = s;
 
 			// A multi-line reply ends on a line starting with the same three digits followed by a
-			// space; lines are concatenated without separators.
+			// space; lines are concatenated without separators, and blank or short lines in
+			// between are kept as they are.
 			string stub = s.Substring(0, 3) + " ";
 
-			while (s.Substring(0, 4) != stub)
+			while (!s.StartsWith(stub))
 			{
 				s = ReadLine();
 				_lastreply += s;
@@ -343,8 +347,8 @@ namespace DRADAVO.FTP.Client
 							return;
 						}
 
-						//Resume
-						Int64 ResumeFrom = Math.Max(fileSizeLocal - (settings.Data_RecieveResume_KB * 1024), 0);
+						//Resume; a local file larger than the remote one is not a part of it and starts over
+						Int64 ResumeFrom = fileSizeLocal > fileSizeRemote ? 0 : Math.Max(fileSizeLocal - (settings.Data_RecieveResume_KB * 1024), 0);
 						// The local file position must match the REST offset or the overlap is
 						// written in the wrong place.
 						fsLocal.Position = ResumeFrom;
@@ -352,6 +356,8 @@ namespace DRADAVO.FTP.Client
 
 						//get file
 						ExecCommand("RETR " + remFilename, "125,150");
+						// Bytes past the resume point are received again; none of the old ones stay.
+						fsLocal.SetLength(ResumeFrom);
 
 						//init progress
 						ftpProgress.Start(fsLocal.Position, fileSizeRemote);
@@ -415,8 +421,8 @@ namespace DRADAVO.FTP.Client
 							return;
 						}
 
-						//Resume
-						Int64 ResumeFrom = Math.Max(fileSizeRemote - (settings.Data_SendResume_KB * 1024), 0);
+						//Resume; a remote file larger than the local one is not a part of it and starts over
+						Int64 ResumeFrom = fileSizeRemote > fileSizeLocal ? 0 : Math.Max(fileSizeRemote - (settings.Data_SendResume_KB * 1024), 0);
 						fsLocal.Position = ResumeFrom;
 						ExecCommand("REST " + ResumeFrom, "350");
 
@@ -518,7 +524,7 @@ namespace DRADAVO.FTP.Client
 		private FTPFile[] ParseDir(string directoryStr, DirMode dirMode)
 		{
 			//parse with a regular expression
-			const string fileRegEx = @"(?<rights>[-rwx]{10,})\s*\d+\s*user\s*group\s*(?<size>\d+)\s(?<date>[a-z]{3}\s+\d+)\s+(?<time>\d+:\d+)\s(?<filename>.*)";
+			const string fileRegEx = @"(?<rights>[-rwx]{10,})\s*\d+\s*\S+\s+\S+\s+(?<size>\d+)\s(?<date>[a-z]{3}\s+\d+)\s+(?<time>\d+:\d+)\s(?<filename>.*)";
 			const string iisRegEx = @"(?<date>\d+-\d+-\d+)\s{2}(?<time>\d+:\d+[AP]{1}M{1})\s{2,}(?<size>\d+)\s(?<filename>.*)";
 			Regex rx = new Regex(fileRegEx + "|" + iisRegEx, RegexOptions.IgnoreCase);
 			Regex rx2 = new Regex("(?<filename>.*)", RegexOptions.IgnoreCase);
@@ -581,12 +587,19 @@ namespace DRADAVO.FTP.Client
 
 			//create our end
 			TcpClient ret = GetDataSocket();
+			try
+			{
+				//get the servers ip
+				IPEndPoint remoteEnd = ParsePASVAddress(_lastreply);
 
-			//get the servers ip
-			IPEndPoint remoteEnd = ParsePASVAddress(_lastreply);
-
-			//connect
-			ret.Connect(remoteEnd);
+				//connect
+				ret.Connect(remoteEnd);
+			}
+			catch
+			{
+				ret.Close();
+				throw;
+			}
 
 			return ret;
 		}
