@@ -95,11 +95,38 @@ namespace MivoTix.Compression
 			_localFileHeader = localFileHeader;
 			Initialize (localFileHeader);
 
-			// Taking care of the optional Data Descriptor
+			// Taking care of the optional Data Descriptor. It follows the data, whose length the
+			// local header leaves out: it is the first place after the data's start that holds the
+			// data's CRC, its distance from the start and the data's size.
 			if (0 != (_flags & (1<<3)))
 			{
+				long start = stream.Position;
+				long size = 0;
+				CRC32 crc32 = new CRC32();
+				byte[] buffer = new byte[8192];
+				if (ZipCompressionMethod.Deflated == _compressionMethod)
+				{
+					ZStream zStream = new ZStream (stream, MivoTix.Compression.CompressionMode.Decompress,
+						CompressionLevel.Normal, MivoTix.Compression.CompressionStrategy.Default, -15, crc32);
+					for (int read; 0 < (read = zStream.Read (buffer, 0, buffer.Length)); )
+						size += read;
+				}
+
 				DataDescriptor dataDescriptor = new DataDescriptor();
-				dataDescriptor.Read (stream);
+				for (long position = start; ; position++)
+				{
+					stream.Position = position;
+					dataDescriptor.Read (stream);
+					// Stored data is its own size, and its CRC grows a byte at a time here
+					long dataSize = (ZipCompressionMethod.Deflated == _compressionMethod) ? size : position - start;
+					if (position - start == dataDescriptor.CompressedSize && dataSize == dataDescriptor.UncompressedSize && crc32.Checksum == dataDescriptor.CRC32)
+						break;
+					if (ZipCompressionMethod.Deflated != _compressionMethod)
+					{
+						stream.Position = position;
+						crc32.Update (buffer, 0, stream.Read (buffer, 0, 1));
+					}
+				}
 				_crc32 = dataDescriptor.CRC32;
 				_compressedSize = dataDescriptor.CompressedSize;
 				_uncompressedSize = dataDescriptor.UncompressedSize;

@@ -131,6 +131,10 @@ namespace DRADAVO.Tests.Compression
 				var reread = new ZipArchive(new MemoryStream(inner.ToArray()));
 				reread.Entries.ExtractTo(reread.Entries[0], Path.Combine(dir.Path, "x"));
 				Assert.Equal(File.ReadAllText(file), File.ReadAllText(Path.Combine(dir.Path, "x", "a.txt")));
+
+				// read from its local header alone, the entry finds the descriptor after its data
+				var local = new ZipEntry(new MemoryStream(inner.ToArray()));
+				Assert.Equal(new[] { reread.Entries[0].CRC32, (uint)reread.Entries[0].CompressedSize, 300u }, new[] { local.CRC32, (uint)local.CompressedSize, (uint)local.UncompressedSize });
 			}
 		}
 
