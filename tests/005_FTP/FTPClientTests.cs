@@ -72,6 +72,7 @@ namespace DRADAVO.Tests.FTP
 			using (var dir = new TempDir())
 			{
 				string name = "resume.bin";
+				File.Delete(Path.Combine(FtpServer.Root, name));	// what a failed run left behind
 				byte[] data = Data(100000);
 				string full = Path.Combine(dir.Path, "full.bin");
 				File.WriteAllBytes(full, data);
