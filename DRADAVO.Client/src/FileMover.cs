@@ -4,8 +4,6 @@ using DRADAVO.Client.Properties;
 using DRADAVO.Client.Application;
 using DRADAVO.ExFile;
 
-using PathFacade = System.IO.Path;
-
 namespace DRADAVO.Client
 {
 	/// <summary>
@@ -88,7 +86,7 @@ namespace DRADAVO.Client
 				// Relies on every listed file lying under srcdir, so the source root is a prefix
 				// of its full name.
 				string relsp = fileInfo.FullName.Substring(srcdir.FullName.Length);
-				string dstp = PathFacade.Combine(dstdir.FullName,relsp);
+				string dstp = Path.Combine(dstdir.FullName,relsp);
 
 				// A failing file is only logged, so one bad file never stops the rest of the pass.
 				try
@@ -104,7 +102,7 @@ namespace DRADAVO.Client
 					// A failure here abandons this file before any destination folder is created.
 					ClearReadonly(fileInfo.FullName);
 					CreateDestinationDirectory(dstp);
-					MoveFile(PathFacade.Combine(@"\\?\",fileInfo.FullName),PathFacade.Combine(@"\\?\",dstp));
+					MoveFile(Path.Combine(@"\\?\",fileInfo.FullName),Path.Combine(@"\\?\",dstp));
 				}
 				catch(Exception ex)
 				{
