@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace MivoTix.Compression
 {
@@ -233,11 +232,7 @@ namespace MivoTix.Compression
 		/// <returns>True if the ZipEntry has data descriptor.  Otherwise, false.</returns>
 		public bool HasDataDescriptor 
 		{
-			// U1 marshalling keeps the bool one byte wide for callers outside managed code; the
-			// same applies to the other bool members.
-			[return: MarshalAs (UnmanagedType.U1)]
 			get { return (0 != (_flags & (1<<3))); }
-			[param: MarshalAs (UnmanagedType.U1)]
 			set 
 			{ 
 				if (value)
@@ -314,7 +309,6 @@ namespace MivoTix.Compression
 		/// </summary>
 		public bool IsDirectory
 		{
-			[return: MarshalAs (UnmanagedType.U1)]
 			get 
 			{ 
 				// Either separator marks a directory, since names read from headers keep whatever

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace MivoTix.Compression
 {
@@ -77,7 +76,6 @@ namespace MivoTix.Compression
 		/// </summary>
 		public virtual bool IsSynchronized
 		{
-			[return: MarshalAs (UnmanagedType.U1)]
 			get { return _zipEntries.IsSynchronized; }
 		}
 
@@ -137,7 +135,7 @@ namespace MivoTix.Compression
 		/// <param name="entry">ZipEntry to be added to the collection.</param>
 		/// <param name="recursive">Whether to compress the directory recursively if the ZipEntry is a directory.</param>
 		/// <returns></returns>
-		public int Add (ZipEntry entry, [MarshalAs (UnmanagedType.U1)] bool recursive)
+		public int Add (ZipEntry entry, bool recursive)
 		{
 			// The collection is made only by its archive, so _archive is expected to be set.
 			Debug.Assert (null != _archive);
@@ -179,7 +177,7 @@ namespace MivoTix.Compression
 		/// <param name="entry">Zip Entry to be removed.</param>
 		/// <param name="recursive">Whether to remove the directory recursively if the entry to 
 		/// be removed is a directory.</param>
-		public void Remove (ZipEntry entry, [MarshalAs (UnmanagedType.U1)] bool recursive)
+		public void Remove (ZipEntry entry, bool recursive)
 		{
 			Debug.Assert (null != _archive);
 
@@ -217,7 +215,7 @@ namespace MivoTix.Compression
 		/// <param name="path">Location in the file system for the extracted files.</param>
 		/// <param name="recursive">Whether to extract the entire directory recursively if the entry to 
 		/// be extracted is a directory.</param>
-		public void ExtractTo (ZipEntry entry, String path, [MarshalAs (UnmanagedType.U1)] bool recursive) 
+		public void ExtractTo (ZipEntry entry, String path, bool recursive) 
 		{
 			Debug.Assert (null != _archive);
 			
@@ -256,8 +254,7 @@ namespace MivoTix.Compression
 		/// <param name="entry">The entry to test.</param>
 		/// <param name="recursive">If the ZipEntry is a directory, whether to validate recursively.</param>
 		/// <returns>True the entry is valid, otherwise false.</returns>
-		[return: MarshalAs (UnmanagedType.U1)]
-		public bool Test (ZipEntry entry, [MarshalAs (UnmanagedType.U1)] bool recursive)
+		public bool Test (ZipEntry entry, bool recursive)
 		{
 			Debug.Assert (null != _archive);
 			
@@ -278,7 +275,6 @@ namespace MivoTix.Compression
 		/// </summary>
 		/// <param name="entry">The entry to test.</param>
 		/// <returns>True the entry is valid, otherwise false.</returns>
-		[return: MarshalAs (UnmanagedType.U1)]
 		public bool Test (ZipEntry entry)
 		{
 			// Delegate the task to the Test overloaded method with the 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace MivoTix.Compression
 {
@@ -77,9 +76,7 @@ namespace MivoTix.Compression
 		/// </summary>
 		public bool Cancel
 		{
-			[return: MarshalAs (UnmanagedType.U1)]
 			get { return _cancel; }
-			[param: MarshalAs (UnmanagedType.U1)]
 			set { _cancel = value; }
 		}
 	}
@@ -126,9 +123,7 @@ namespace MivoTix.Compression
 		/// </summary>
 		public bool Cancel
 		{
-			[return: MarshalAs (UnmanagedType.U1)]
 			get { return _cancel; }
-			[param: MarshalAs (UnmanagedType.U1)]
 			set { _cancel = value; }
 		}
 
@@ -201,9 +196,7 @@ namespace MivoTix.Compression
 		/// </summary>
 		public bool ThrowException
 		{
-			[return: MarshalAs (UnmanagedType.U1)]
 			get { return _throwException; }
-			[param: MarshalAs (UnmanagedType.U1)]
 			set { _throwException = value; }
 		}
 	}

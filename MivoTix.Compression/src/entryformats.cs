@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections;
-using System.Runtime.InteropServices;
 
 namespace MivoTix.Compression
 {
@@ -64,7 +63,7 @@ namespace MivoTix.Compression
         /// at the version field. Fields are read in the on-disk order, so reordering any line
         /// corrupts every field after it.
         /// </summary>
-        internal void Read(BinaryReader stream, [MarshalAs(UnmanagedType.U1)] bool signature )
+        internal void Read(BinaryReader stream, bool signature )
 		{
             if (signature) 
             {
@@ -96,7 +95,7 @@ namespace MivoTix.Compression
 			ExtraField = stream.ReadBytes( cbExtraField );
 		}
 
-		internal void Read( Stream stream, [MarshalAs(UnmanagedType.U1)] bool signature )
+		internal void Read( Stream stream, bool signature )
 		{
 			BinaryReader srclocaltemp = new BinaryReader(stream);
 			this.Read( srclocaltemp, signature );
@@ -266,7 +265,7 @@ namespace MivoTix.Compression
 		/// Variable fields follow in the order name, extra, comment; their lengths were read
 		/// earlier in the fixed part, so all three must be read before any variable data.
 		/// </summary>
-		public void Read(BinaryReader reader, [MarshalAs(UnmanagedType.U1)] bool signature )
+		public void Read(BinaryReader reader, bool signature )
 		{
 			byte[] name;
             if (signature) 
@@ -301,7 +300,7 @@ namespace MivoTix.Compression
             FileComment = enc.GetString(name);
 		}
 
-		public void Read( Stream stream, [MarshalAs(UnmanagedType.U1)] bool signature )
+		public void Read( Stream stream, bool signature )
 		{
 			BinaryReader srcfileheadertemp = new BinaryReader( stream );
 			this.Read( srcfileheadertemp, signature );
@@ -463,7 +462,7 @@ namespace MivoTix.Compression
 		/// Fields after the signature: disk numbers, entry counts, directory size and offset, then
 		/// the comment whose length precedes it.
 		/// </summary>
-		internal void Read( BinaryReader reader, [MarshalAs(UnmanagedType.U1)] bool signature )
+		internal void Read( BinaryReader reader, bool signature )
 		{
             if (signature) 
 			{
@@ -483,7 +482,7 @@ namespace MivoTix.Compression
             ArchiveComment = enc.GetString( name );
 		}
 
-		internal void Read( Stream stream, [MarshalAs(UnmanagedType.U1)] bool signature )
+		internal void Read( Stream stream, bool signature )
 		{
 			BinaryReader srcendtemp = new BinaryReader( stream );
 			this.Read( srcendtemp, signature );
