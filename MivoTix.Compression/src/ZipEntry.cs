@@ -208,11 +208,9 @@ namespace MivoTix.Compression
 			set
 			{
 				_comment = value;
-				ZipArchive archive = _archive;
-
-				if (null != archive)
+				if (null != _archive)
 				{
-					archive.Update();
+					_archive.Update();
 				}
 			}
 		}
@@ -387,13 +385,12 @@ namespace MivoTix.Compression
 		{
 			get 
 			{
-				long us = _uncompressedSize;
-				if (us > 0)
+				if (_uncompressedSize > 0)
 				{
 					// Example: 1000 bytes compressed to 250 gives (1000 - 250) * 100 / 1000 = 75
 					// percent saved. Zero or negative sizes return 0 so there is no division by
 					// zero.
-					return (float) ((float) (us - _compressedSize) *100.0 / (float) us);
+					return (float) ((float) (_uncompressedSize - _compressedSize) *100.0 / (float) _uncompressedSize);
 				}
 
 				return .0f;
@@ -640,8 +637,7 @@ namespace MivoTix.Compression
 			// Otherwise the file
 			else
 			{
-				FileInfo file_stream = (FileInfo) file_info;
-				_uncompressedSize = file_stream.Length;
+				_uncompressedSize = ((FileInfo) file_info).Length;
 
 				if (0 == _uncompressedSize)
 				{
@@ -712,9 +708,9 @@ namespace MivoTix.Compression
 			ushort flags = fh.Flags;
 
 			// Analyze the flags contained in the Central File Header
-			if (0 != ((uint) flags & 0x1))
+			if (0 != (flags & 0x1))
 			{
-				_fileEncryption = (0 == ((uint) flags & 0x40)) ? ZipFileEncryption.Normal : ZipFileEncryption.Strong;
+				_fileEncryption = (0 == (flags & 0x40)) ? ZipFileEncryption.Normal : ZipFileEncryption.Strong;
 			}
 			else
 			{
@@ -744,8 +740,7 @@ namespace MivoTix.Compression
 			// Assigning Major Components in the Local Header
 			_fileName = fh.FileName;
 			_extraField = fh.ExtraField;
-			String fileName = _fileName;
-			_fullPath = fileName;
+			_fullPath = _fileName;
 			_versionNeeded = (short) fh.VersionNeeded;
 			_flags = (short) fh.Flags;
 			_crc32 = fh.CRC32;
@@ -758,9 +753,9 @@ namespace MivoTix.Compression
 
 			// Analyze the flags contained in the Local File Header
 			ushort flags = fh.Flags;
-			if (0 != ((uint) flags & 0x1))
+			if (0 != (flags & 0x1))
 			{
-				_fileEncryption = (0 == ((uint) flags & 0x40)) ? ZipFileEncryption.Normal : ZipFileEncryption.Strong;
+				_fileEncryption = (0 == (flags & 0x40)) ? ZipFileEncryption.Normal : ZipFileEncryption.Strong;
 			}
 			else
 			{
@@ -870,9 +865,9 @@ namespace MivoTix.Compression
 
 		private static ZipFileEncryption GetFileEncryption (ushort flags)
 		{
-			if (0 != ((uint) flags & 0x1))
+			if (0 != (flags & 0x1))
 			{
-				return (0 == ((uint) flags & 0x40)) ? ZipFileEncryption.Normal : ZipFileEncryption.Strong;
+				return (0 == (flags & 0x40)) ? ZipFileEncryption.Normal : ZipFileEncryption.Strong;
 			}
 			else
 			{

@@ -299,7 +299,7 @@ namespace MivoTix.Compression
 			for (index = 0; index < _zipEntries.Count; index++)
 			{
 				// Matching is by reference, so an equal but separate ZipEntry gives -1.
-				if ((Object) entry == _zipEntries[index])
+				if (entry == _zipEntries[index])
 				{
 					// Equal objects, not string equality.
 					entryIndex = index;

@@ -31,15 +31,13 @@ namespace MivoTix.Compression
 		{
 			get 
 			{
-				int total = _total;
-				if (0 != total)
+				if (0 != _total)
 				{
-					int current = _current;
-					if (current < total)
+					if (_current < _total)
 					{
 						// Example: 3 of 12 entries gives 25 percent. A total of 0, or current at
 						// or above total, reports 100.
-						return (float) ((float) current * 100.0 / (float) total);
+						return (float) ((float) _current * 100.0 / (float) _total);
 					}
 				}
 

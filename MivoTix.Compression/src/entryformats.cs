@@ -50,10 +50,9 @@ namespace MivoTix.Compression
 			{
 				// The reader is not disposed on purpose: disposing a BinaryReader closes the
 				// underlying stream the caller still uses.
-				BinaryReader srclocaltemp = new BinaryReader(stream);
-				uint localsignature = srclocaltemp.ReadUInt32();
+				uint localsignature = new BinaryReader(stream).ReadUInt32();
 				stream.Seek(lInitialPosition, SeekOrigin.Begin);
-				fHasValidSignature = (localsignature == 0x04034b50);
+				fHasValidSignature = (localsignature == LOCALHEADERMAGIC);
 			}
 			return fHasValidSignature;
 		}
@@ -97,8 +96,7 @@ namespace MivoTix.Compression
 
 		internal void Read( Stream stream, bool signature )
 		{
-			BinaryReader srclocaltemp = new BinaryReader(stream);
-			this.Read( srclocaltemp, signature );
+			this.Read( new BinaryReader(stream), signature );
 		}
 
         /// <summary>
@@ -302,8 +300,7 @@ namespace MivoTix.Compression
 
 		public void Read( Stream stream, bool signature )
 		{
-			BinaryReader srcfileheadertemp = new BinaryReader( stream );
-			this.Read( srcfileheadertemp, signature );
+			this.Read( new BinaryReader( stream ), signature );
 		}
 		public void Read( Stream stream )
         {
@@ -416,20 +413,20 @@ namespace MivoTix.Compression
 		}
 		internal void Read( Stream stream )
         {
-            BinaryReader srcextddtemp = new BinaryReader( stream);
+            BinaryReader r = new BinaryReader( stream);
 
-            CRC32 = srcextddtemp.ReadUInt32();
-            CompressedSize = srcextddtemp.ReadUInt32();     
-            UncompressedSize = srcextddtemp.ReadUInt32();       
+            CRC32 = r.ReadUInt32();
+            CompressedSize = r.ReadUInt32();     
+            UncompressedSize = r.ReadUInt32();       
         }
 
         internal void Write( Stream stream )
         {
-            BinaryWriter dstextddtemp = new BinaryWriter( stream);
+            BinaryWriter w = new BinaryWriter( stream);
 
-            dstextddtemp.Write (CRC32);
-            dstextddtemp.Write (CompressedSize);
-            dstextddtemp.Write (UncompressedSize);
+            w.Write (CRC32);
+            w.Write (CompressedSize);
+            w.Write (UncompressedSize);
         }
 	}
 	#endregion DataDescriptor
@@ -484,8 +481,7 @@ namespace MivoTix.Compression
 
 		internal void Read( Stream stream, bool signature )
 		{
-			BinaryReader srcendtemp = new BinaryReader( stream );
-			this.Read( srcendtemp, signature );
+			this.Read( new BinaryReader( stream ), signature );
 		}
 		internal void Read( Stream stream )
         {
@@ -585,7 +581,7 @@ namespace MivoTix.Compression
 				int i = -1;
                 for(int j = 0; j < List.Count; j++)
 				{
-					if ( (object)header == List[j] )
+					if ( header == List[j] )
 					{
 						i = j;
 						break;
