@@ -21,11 +21,11 @@ public class ByteCalculator
 	/// </summary>
 	public static double KB(double bytes)
 	{
-		return (double)bytes / 1024d;
+		return bytes / 1024d;
 	}
 	public static double MB(double bytes)
 	{
-		return (double)bytes / 1048576d;
+		return bytes / 1048576d;
 	}
 }
 
