@@ -156,8 +156,7 @@ namespace DRADAVO.FTP.Client
 		private int StreamCopyChunk(Stream source, Stream destination)
 		{
 			Byte[] ByteBuffer = new Byte[8192];
-			int ret = 0;
-			ret = source.Read(ByteBuffer, 0, ByteBuffer.Length);
+			int ret = source.Read(ByteBuffer, 0, ByteBuffer.Length);
 			if (ret > 0) destination.Write(ByteBuffer, 0, ret);
 			return ret;
 
@@ -192,8 +191,7 @@ namespace DRADAVO.FTP.Client
 
 		private string GetReply()
 		{
-			string s = "";
-			s = ReadLine();
+			string s = ReadLine();
 			_lastreply = s;
 
 			// A multi-line reply ends on a line starting with the same three digits followed by a
