@@ -63,7 +63,7 @@ namespace DRADAVO.Client
 			// A missing key or value yields null, which is treated as no stored config.
 			string[] lines = (string[])Registry.GetValue(configKey, "config", null);
 			if (lines == null) return "";
-			return String.Join("\n", lines as string[]);
+			return String.Join("\n", lines);
 		}
 
 		/// <summary>

@@ -34,7 +34,6 @@ namespace DRADAVO.Client
     {
         _cl_service = new DRADAVO.Client.DRADAVO_SOAP.TORTEBEXServices();
         _cl_service.CookieContainer = new CookieContainer();
-        _oldClientConfig = new ClientConfig();
         _oldClientConfig = ClientConfig.Load();
     }
 
@@ -81,8 +80,7 @@ namespace DRADAVO.Client
       {
           // The registry value is used when present; otherwise (also when the key was never made)
           // the account name from the older configuration is returned.
-          string login =  (string)Registry.GetValue(localSetupKey, "Login", null) ?? _oldClientConfig.AccountName;
-          return login;
+          return (string)Registry.GetValue(localSetupKey, "Login", null) ?? _oldClientConfig.AccountName;
       }
       set { Registry.SetValue(localSetupKey, "Login", value); }
     }
@@ -114,11 +112,9 @@ namespace DRADAVO.Client
 
         // The shared service instance keeps its cookie container, so the session set up here
         // carries on to the GetClientConfig call below and to later Save calls.
-        bool _login_status = _cl_service.Login(username, password);
-        if (!_login_status) return null;
+        if (!_cl_service.Login(username, password)) return null;
 
-        DRADAVO.Client.DRADAVO_SOAP.ClientConfig config = _cl_service.GetClientConfig();
-        return config;
+        return _cl_service.GetClientConfig();
     }
     public void Save(DRADAVO.Client.DRADAVO_SOAP.ClientConfig clientConfig)
     {

@@ -50,7 +50,7 @@ namespace DRADAVO.Client
     {
       get
       {
-        return (int)_cfg.TransferIntervalIdleMin * 60 * 1000;
+        return _cfg.TransferIntervalIdleMin * 60 * 1000;
       }
     }
 
@@ -192,15 +192,15 @@ namespace DRADAVO.Client
     {
         // Uses its own service instance and cookie container, so this login session is separate
         // from the one held by Config.
-        TORTEBEXServices _remote = new TORTEBEXServices();
-        _remote.CookieContainer = new CookieContainer();
-        if (!_remote.Login(DRADAVO.Client.Config.Current.DRADAVO_Login, DRADAVO.Client.Config.Current.DRADAVO_Password))
+        TORTEBEXServices remote = new TORTEBEXServices();
+        remote.CookieContainer = new CookieContainer();
+        if (!remote.Login(DRADAVO.Client.Config.Current.DRADAVO_Login, DRADAVO.Client.Config.Current.DRADAVO_Password))
         {
             return false;
         }
         else
         {
-            return _remote.CheckReceiveFiles();
+            return remote.CheckReceiveFiles();
         }
     }
 

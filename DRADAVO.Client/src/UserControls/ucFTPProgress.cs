@@ -214,7 +214,7 @@ namespace DRADAVO.Client.UserControls
 					ToMMSString(ftpTaskProgress.CurrentProgress.RemainingTime));
 
 
-				string estimatedTimeText = string.Format("Filename: \"{0:s}\"",
+				string filenameText = string.Format("Filename: \"{0:s}\"",
 					ftpTaskProgress.CurrentFilename);
 
 				// The cast truncates, e.g. 99.9 percent shows as 99.
@@ -227,13 +227,13 @@ namespace DRADAVO.Client.UserControls
 					totalProgress,
 					currentText,
 					currentProgress,
-					estimatedTimeText);
+					filenameText);
 
 				_inActive = !active;
 			}
 		}
 
-		private void InternalUpdate(string textTotal,int progressTotal,string textCurrent,int progressCurrent,string textEstimated)
+		private void InternalUpdate(string textTotal,int progressTotal,string textCurrent,int progressCurrent,string textFilename)
 		{
 			// Assigns only changed values, so repeated identical updates leave the controls
 			// untouched.
@@ -243,8 +243,8 @@ namespace DRADAVO.Client.UserControls
 			if (this.lblCurrent.Text != textCurrent)
 				this.lblCurrent.Text = textCurrent;
 
-			if (this.lblFilename.Text != textEstimated)
-				this.lblFilename.Text = textEstimated;
+			if (this.lblFilename.Text != textFilename)
+				this.lblFilename.Text = textFilename;
 
 			if (this.pbTotal.Position != progressTotal)
 				this.pbTotal.Position = progressTotal;
